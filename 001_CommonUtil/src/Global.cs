@@ -214,7 +214,7 @@ namespace CommonUtil
             #endregion
 
             //将Upgrade tool 的信息存储到register中
-            Microsoft.Win32.RegistryKey regLocalMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
+            Microsoft.Win32.RegistryKey regLocalMachine = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
             Microsoft.Win32.RegistryKey registryKey1 = regLocalMachine.CreateSubKey(ConstData.Regex_Location);
 
             registryKey1.SetValue("DisplayName", "Upgrade Tool");

@@ -17,7 +17,7 @@ namespace CommonUtil
         /// <returns></returns>
         public static bool IsRegeditItemExist(string keyPath, string keyName)
         {
-            RegistryKey regLocalMachine = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
+            RegistryKey regLocalMachine = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
             RegistryKey registryKey1 = regLocalMachine.OpenSubKey(keyPath);
             object value = regLocalMachine.OpenSubKey(keyPath)?.GetValue(keyName);
             registryKey1?.Close();
@@ -32,7 +32,7 @@ namespace CommonUtil
         /// <returns></returns>
         public static string GetOldUTInstallPath()
         {
-            RegistryKey regLocalMachine =Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
+            RegistryKey regLocalMachine =Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
             RegistryKey registryKey1 = regLocalMachine.CreateSubKey(ConstData.Regex_Location);
             string keyvalue = registryKey1.GetValue("Install")?.ToString();
             registryKey1?.Close();
