@@ -77,9 +77,9 @@ namespace I18NResources
 
             try
             {
-                // This overload uses the thread's current UI culture and returns null for an
-                // unknown key.
-                return resourceManager.GetString(key);
+                // Languages.Default uses the thread's current UI culture, ZH_CN and EN_US their own
+                // culture; an unknown key returns null.
+                return resourceManager.GetString(key, language == Languages.Default ? null : new System.Globalization.CultureInfo(language.ToString().Replace('_', '-')));
             }
             catch (Exception e)
             {
