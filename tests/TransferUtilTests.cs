@@ -97,6 +97,8 @@ namespace Tests
             Assert.True(TransferUtil.Download(server.Url + "/resources/tool/tlpc_win10_x64_1.2.0.zip", target, "package.zip"));
             Assert.Equal("old package", File.ReadAllText(Path.Combine(target, "package.zip")));
             Assert.False(TransferUtil.Download(server.Url + "/resources/tool/missing.zip", target, "missing.zip"));
+            // the failed download has let go of its file
+            new FileStream(Path.Combine(target, "missing.zip"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]

@@ -379,22 +379,26 @@ namespace CommonUtil
 
             try
             {
-                FileStream fileStream = new FileStream(filePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
-                var httpWebRequest = WebRequest.Create(url) as HttpWebRequest;
-                Stream responseStream = (httpWebRequest.GetResponse() as HttpWebResponse).GetResponseStream();
-                byte[] bArr = new byte[1024];
-                int size = responseStream.Read(bArr, 0, bArr.Length);
-                while (size > 0)
+                using (FileStream fileStream = new FileStream(filePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
                 {
-                    fileStream.Write(bArr, 0, size);
-                    size = responseStream.Read(bArr, 0, bArr.Length);
+                    var httpWebRequest = WebRequest.Create(url) as HttpWebRequest;
+                    using (Stream responseStream = (httpWebRequest.GetResponse() as HttpWebResponse).GetResponseStream())
+                    {
+                        byte[] bArr = new byte[1024];
+                        int size = responseStream.Read(bArr, 0, bArr.Length);
+                        while (size > 0)
+                        {
+                            fileStream.Write(bArr, 0, size);
+                            size = responseStream.Read(bArr, 0, bArr.Length);
+                        }
+                    }
                 }
-                fileStream.Close();
-                responseStream.Close();
                 return true;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                // an error status comes with its response, which holds the connection until it is closed
+                (e as WebException)?.Response?.Close();
                 return false;
             }
         }
