@@ -168,12 +168,16 @@ namespace CommonUtil
                 RegistryKey UT_REG = Registry.LocalMachine.OpenSubKey(UT_REG_PATH);
                 foreach (var item in UT_REG.GetSubKeyNames())
                 {
-                    var displayName = UT_REG.OpenSubKey(item).GetValue("DisplayName");
+                    RegistryKey itemKey = UT_REG.OpenSubKey(item);
+                    var displayName = itemKey.GetValue("DisplayName");
+                    itemKey.Close();
                     if (displayName != null && displayName.ToString().Equals(ConstData.Upgrade_Tool_Display_Name))
                     {
+                        UT_REG.Close();
                         return true;
                     }
                 }
+                UT_REG.Close();
             }
             catch (Exception)
             {
@@ -208,9 +212,12 @@ namespace CommonUtil
                     temp_Uninstall_keys.SetValue("NoRepair", 1, Microsoft.Win32.RegistryValueKind.DWord);
                     temp_Uninstall_keys.SetValue("DisplayIcon", Path.Combine(installPath, @"ut\upgradetool.exe"));
                     temp_Uninstall_keys.SetValue("WindowsInstaller", 0);
+                    temp_Uninstall_keys.Close();
                     break;
                 }
+                temp_Uninstall_keys.Close();
             }
+            Uninstall_Keys.Close();
             #endregion
 
             //将Upgrade tool 的信息存储到register中

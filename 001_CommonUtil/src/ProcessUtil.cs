@@ -19,7 +19,7 @@ namespace CommonUtil
         {
             RegistryKey regLocalMachine = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
             RegistryKey registryKey1 = regLocalMachine.OpenSubKey(keyPath);
-            object value = regLocalMachine.OpenSubKey(keyPath)?.GetValue(keyName);
+            object value = registryKey1?.GetValue(keyName);
             registryKey1?.Close();
             regLocalMachine?.Close();
             return value != null ? true : false;
@@ -33,8 +33,8 @@ namespace CommonUtil
         public static string GetOldUTInstallPath()
         {
             RegistryKey regLocalMachine =Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
-            RegistryKey registryKey1 = regLocalMachine.CreateSubKey(ConstData.Regex_Location);
-            string keyvalue = registryKey1.GetValue("Install")?.ToString();
+            RegistryKey registryKey1 = regLocalMachine.OpenSubKey(ConstData.Regex_Location);
+            string keyvalue = registryKey1?.GetValue("Install")?.ToString();
             registryKey1?.Close();
             regLocalMachine?.Close();
             return keyvalue;
