@@ -197,7 +197,7 @@ namespace CommonUtil
             string UT_REG_PATH = Getx64x86().Equals("x64") ? ConstData.UT_64_REG_PATH : ConstData.UT_32_REG_PATH;
 
             #region 将Upgrade tool 的uninstall 信息写入到操作系统WINDOWS\Uninstall 目录下
-            Microsoft.Win32.RegistryKey Uninstall_Keys = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(UT_REG_PATH);
+            RegistryKey Uninstall_Keys = Registry.LocalMachine.OpenSubKey(UT_REG_PATH);
 
             foreach (string item in Uninstall_Keys.GetSubKeyNames())
             {
@@ -207,9 +207,9 @@ namespace CommonUtil
                 if (displayName != null && displayName.ToString().Equals(ConstData.Upgrade_Tool_Display_Name))
                 {
                     var uninstall = $"\"{Path.Combine(installPath, @"ut\uninstall.exe")}\" {item}";
-                    temp_Uninstall_keys.SetValue("UninstallString", uninstall, Microsoft.Win32.RegistryValueKind.ExpandString);
-                    temp_Uninstall_keys.SetValue("NoModify", 1, Microsoft.Win32.RegistryValueKind.DWord);
-                    temp_Uninstall_keys.SetValue("NoRepair", 1, Microsoft.Win32.RegistryValueKind.DWord);
+                    temp_Uninstall_keys.SetValue("UninstallString", uninstall, RegistryValueKind.ExpandString);
+                    temp_Uninstall_keys.SetValue("NoModify", 1, RegistryValueKind.DWord);
+                    temp_Uninstall_keys.SetValue("NoRepair", 1, RegistryValueKind.DWord);
                     temp_Uninstall_keys.SetValue("DisplayIcon", Path.Combine(installPath, @"ut\upgradetool.exe"));
                     temp_Uninstall_keys.SetValue("WindowsInstaller", 0);
                     temp_Uninstall_keys.Close();
@@ -221,14 +221,14 @@ namespace CommonUtil
             #endregion
 
             //将Upgrade tool 的信息存储到register中
-            Microsoft.Win32.RegistryKey regLocalMachine = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
-            Microsoft.Win32.RegistryKey registryKey1 = regLocalMachine.CreateSubKey(ConstData.Regex_Location);
+            RegistryKey regLocalMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
+            RegistryKey installKey = regLocalMachine.CreateSubKey(ConstData.Regex_Location);
 
-            registryKey1.SetValue("DisplayName", "Upgrade Tool");
-            registryKey1.SetValue("DisplayIcon", $"\"{Path.Combine(installPath, @"ut\UpgradeTool.exe")}\"");
-            registryKey1.SetValue("Install", installPath);
-            registryKey1.SetValue("CurrentVersion", installPath);
-            registryKey1.Close();
+            installKey.SetValue("DisplayName", "Upgrade Tool");
+            installKey.SetValue("DisplayIcon", $"\"{Path.Combine(installPath, @"ut\UpgradeTool.exe")}\"");
+            installKey.SetValue("Install", installPath);
+            installKey.SetValue("CurrentVersion", installPath);
+            installKey.Close();
             regLocalMachine.Close();
         }
 

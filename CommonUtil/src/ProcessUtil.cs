@@ -17,12 +17,12 @@ namespace CommonUtil
         /// <returns></returns>
         public static bool IsRegeditItemExist(string keyPath, string keyName)
         {
-            RegistryKey regLocalMachine = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
-            RegistryKey registryKey1 = regLocalMachine.OpenSubKey(keyPath);
-            object value = registryKey1?.GetValue(keyName);
-            registryKey1?.Close();
+            RegistryKey regLocalMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
+            RegistryKey itemKey = regLocalMachine.OpenSubKey(keyPath);
+            object value = itemKey?.GetValue(keyName);
+            itemKey?.Close();
             regLocalMachine?.Close();
-            return value != null ? true : false;
+            return value != null;
         }
 
 
@@ -32,10 +32,10 @@ namespace CommonUtil
         /// <returns></returns>
         public static string GetOldUTInstallPath()
         {
-            RegistryKey regLocalMachine =Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
-            RegistryKey registryKey1 = regLocalMachine.OpenSubKey(ConstData.Regex_Location);
-            string keyvalue = registryKey1?.GetValue("Install")?.ToString();
-            registryKey1?.Close();
+            RegistryKey regLocalMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
+            RegistryKey installKey = regLocalMachine.OpenSubKey(ConstData.Regex_Location);
+            string keyvalue = installKey?.GetValue("Install")?.ToString();
+            installKey?.Close();
             regLocalMachine?.Close();
             return keyvalue;
         }
