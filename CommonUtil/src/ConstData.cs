@@ -12,14 +12,14 @@ namespace CommonUtil
         /// <summary>
         /// 集中管理注册表路径
         /// </summary>
-        public static string Regex_Location = $@"SOFTWARE\\Dalradex\\SUA_Ixtelin";
+        public static string Regex_Location = @"SOFTWARE\\Dalradex\\SUA_Ixtelin";
 
         #region 需要卸载的应用程序在添加或删除程序显示的名称。
-        public static string Upgrade_Tool_Display_Name = $@"Dalradex Soft Assistant Tool - Ixtelin";
+        public static string Upgrade_Tool_Display_Name = @"Dalradex Soft Assistant Tool - Ixtelin";
         #endregion
 
         #region 安装路径
-        public static string Default_Install_Path = $@"Dalradex Software Upgrade Assistant - Ixtelin";
+        public static string Default_Install_Path = @"Dalradex Software Upgrade Assistant - Ixtelin";
         #endregion
 
 

@@ -389,14 +389,14 @@ namespace CommonUtil
                 using (FileStream fileStream = new FileStream(filePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
                 {
                     var httpWebRequest = WebRequest.Create(url) as HttpWebRequest;
-                    using (Stream responseStream = (httpWebRequest.GetResponse() as HttpWebResponse).GetResponseStream())
+                    using (Stream responseStream = httpWebRequest.GetResponse().GetResponseStream())
                     {
-                        byte[] bArr = new byte[1024];
-                        int size = responseStream.Read(bArr, 0, bArr.Length);
+                        byte[] buffer = new byte[1024];
+                        int size = responseStream.Read(buffer, 0, buffer.Length);
                         while (size > 0)
                         {
-                            fileStream.Write(bArr, 0, size);
-                            size = responseStream.Read(bArr, 0, bArr.Length);
+                            fileStream.Write(buffer, 0, size);
+                            size = responseStream.Read(buffer, 0, buffer.Length);
                         }
                     }
                 }
